@@ -1,5 +1,4 @@
 using System.Collections;
-using ZalsavikUtil;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -16,7 +16,7 @@ public static class StoryExtensions
 
     private static StoryScreen _storyScreen;
 
-    public static void BindFunctions(this ExtendedStory story,StoryScreen storyScreen)
+    public static void BindFunctions(this ExtendedStory story,StoryScreen storyScreen = null)
     {
         _storyScreen = storyScreen;
 
@@ -180,7 +180,7 @@ public static class StoryExtensions
     /// Each observer runs whenever the story changes that variable, keeping the HUD, background,
     /// music and seen lists up to date while the story plays.
     /// </summary>
-    public static void BindVariablesObservers(this ExtendedStory story, StoryScreen storyScreen)
+    public static void BindVariablesObservers(this ExtendedStory story, StoryScreen storyScreen = null)
     {
         _storyScreen = storyScreen;
 
@@ -327,10 +327,10 @@ public static class StoryExtensions
     {
 
         // A null music name throws instead of silently stopping the music.
-        if (musicFilename != null)
-            _storyScreen.PlayMusic(musicFilename);
-        else
+        if (musicFilename == null)
             throw new NullReferenceException("No Music File Name Specified");
+        else if (_storyScreen)
+            _storyScreen.PlayMusic(musicFilename);
     }
 
     private static void SetStoryBackground(string newBackgroundName)
