@@ -8,9 +8,9 @@ public class InitialiseOnLoad
 	[RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
 	static void OnBeforeSceneLoadRuntimeMethod ()
 	{
-		Object.Instantiate (Resources.Load<GameObject> ("Prefabs/SoundManager"));
-		Object.Instantiate (Resources.Load<GameObject> ("Prefabs/PauseManager"));
-		Object.Instantiate (Resources.Load<GameObject> ("Prefabs/GlossaryManager"));
+		Object.DontDestroyOnLoad (Object.Instantiate (Resources.Load<GameObject> ("Prefabs/SoundManager")));
+		Object.DontDestroyOnLoad (Object.Instantiate (Resources.Load<GameObject> ("Prefabs/PauseManager")));
+		Object.DontDestroyOnLoad (Object.Instantiate (Resources.Load<GameObject> ("Prefabs/GlossaryManager")));
 	}
 }
 

@@ -73,6 +73,7 @@ namespace UnityEngine
                 if (GetComponent(require.m_Type) == null) AddComponent(require.m_Type);
             }
             var component = (Component)Activator.CreateInstance(type, true);
+            Engine.FillSerialized(component);
             component.go = this;
             components.Add(component);
             if (activeInHierarchy) Engine.Refresh(component);
@@ -82,6 +83,7 @@ namespace UnityEngine
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
         public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(c => !(c as Object).destroyed); }
         public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
+        public T[] GetComponentsInChildren<T>() { return Engine.Walk(this).SelectMany(g => g.GetComponents<T>()).ToArray(); }
 
         public T GetComponentInChildren<T>()
         {
@@ -114,6 +116,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
     }
 
     public class Behaviour : Component

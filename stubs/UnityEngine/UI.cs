@@ -18,6 +18,7 @@ namespace UnityEngine.Events
     {
         public Object target;
         public string methodName;
+        public object argument;
     }
 
     [Serializable]
@@ -27,9 +28,9 @@ namespace UnityEngine.Events
         [NonSerialized] protected List<Delegate> runtime = new List<Delegate>();
 
         /// <summary>Stand-in only: what the inspector's listener list holds.</summary>
-        public void AddPersistentListener(Object target, string methodName)
+        public void AddPersistentListener(Object target, string methodName, object argument = null)
         {
-            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
 
         // An exception thrown by a listener is logged and the other listeners still run.
@@ -38,9 +39,10 @@ namespace UnityEngine.Events
             foreach (var call in m_PersistentCalls.ToList())
             {
                 if (!call.target) continue;
+                var given = call.argument != null ? new[] { call.argument } : args;
                 var method = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                    .First(m => m.Name == call.methodName && m.GetParameters().Length <= args.Length);
-                Run(() => method.Invoke(call.target, args.Take(method.GetParameters().Length).ToArray()));
+                    .First(m => m.Name == call.methodName && m.GetParameters().Length <= given.Length);
+                Run(() => method.Invoke(call.target, given.Take(method.GetParameters().Length).ToArray()));
             }
             foreach (var listener in runtime.ToList()) Run(() => listener.DynamicInvoke(args));
         }
@@ -135,15 +137,26 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleGroup group;
         [SerializeField] private bool m_IsOn;
 
-        // A change invokes onValueChanged.
+        // A change invokes onValueChanged; turning on one toggle of a group turns the others off first.
         public bool isOn
         {
             get { return m_IsOn; }
-            set { if (m_IsOn != value) { m_IsOn = value; onValueChanged.Invoke(value); } }
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                if (value && group)
+                    foreach (var other in group.transform.GetComponentsInChildren<Toggle>())
+                        if (other != this && other.group == group) other.isOn = false;
+                onValueChanged.Invoke(value);
+            }
         }
     }
+
+    public class ToggleGroup : MonoBehaviour { }
 
     public class ScrollRect : MonoBehaviour
     {
@@ -237,9 +250,14 @@ namespace UnityEngine
             if (fitter && fitter.enabled && fitter.verticalFit == ContentSizeFitter.FitMode.PreferredSize)
                 rect.sizeDelta.y = PreferredHeight(rect);
             var group = node.GetComponent<VerticalLayoutGroup>();
-            if (group && group.enabled && group.childControlHeight)
-                foreach (RectTransform child in node.children.Where(Counts))
-                    child.sizeDelta.y = PreferredHeight(child);
+            if (!group || !group.enabled) return;
+            float y = -group.padding.top;
+            foreach (RectTransform child in node.children.Where(Counts))
+            {
+                if (group.childControlHeight) child.sizeDelta.y = PreferredHeight(child);
+                child.anchoredPosition.y = y;
+                y -= child.sizeDelta.y;
+            }
         }
     }
 }

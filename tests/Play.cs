@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>Runs the console player in the test, on its own data folder, and reads what it prints.</summary>
+static class Play
+{
+    public static StringWriter Errors;
+
+    /// <summary>Starts the game afresh and waits through the splash to the title.</summary>
+    public static string Start(bool toTitle = true)
+    {
+        Errors = new StringWriter();
+        Console.SetError(Errors);
+        string output = Capture(() => Player.Start(Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName())));
+        return toTitle ? output + Run("wait 2.5") : output;
+    }
+
+    public static string Run(params string[] commands)
+    {
+        return Capture(() => { foreach (var command in commands) Player.Run(command); });
+    }
+
+    static string Capture(Action action)
+    {
+        var saved = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try { action(); }
+        finally { Console.SetOut(saved); }
+        return output.ToString();
+    }
+
+    /// <summary>Clicks through the story: each label clicked, then time for the paragraph and choices.</summary>
+    public static string Story(params string[] labels)
+    {
+        return string.Concat(labels.Select(label => Run("click " + label, "wait 2")));
+    }
+
+    /// <summary>From the title: begin, close the chapter image, and reach the first choice.</summary>
+    public static string ToFirstChoice()
+    {
+        return Story("Begin", "Continue", "Close Image", "Continue", "Continue");
+    }
+
+    /// <summary>From the first choice to the end of chapter 1.</summary>
+    public static readonly string[] ChapterOneEnd = { "Walk in together", "Continue", "Continue", "Continue", "Continue" };
+
+    public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+}
