@@ -19,6 +19,7 @@ public class Debug_Undo : MonoBehaviour
 
 			PlayerPrefs.SetString("Choices", choices);
 			PlayerPrefs.SetInt("ContinueMode", 1);
+			PlayerPrefs.SetString(ExtendedStory._progressPlayerPrefKeyToLoad, ExtendedStory._continueSavePlayerPrefString);
 
 			string sceneName = SceneManager.GetActiveScene().name;
 			AsyncOperation operation = SceneManager.LoadSceneAsync(sceneName);

@@ -118,6 +118,7 @@ public class StoryScreen : MonoBehaviour
         ClearStory();
         ResetStory.Reset();
         PlayerPrefs.DeleteKey(ExtendedStory._storyFinishedPlayerPrefString);
+        PlayerPrefs.DeleteKey("Choices");
         m_curChapter = string.Empty;
         m_chapterEnd = false;
 
@@ -156,7 +157,12 @@ public class StoryScreen : MonoBehaviour
         string playerPrefKeyToLoad = PlayerPrefs.GetString(ExtendedStory._progressPlayerPrefKeyToLoad);
         bool continueMode = playerPrefKeyToLoad == ExtendedStory._continueSavePlayerPrefString;
         string progressJSON = PlayerPrefs.GetString(playerPrefKeyToLoad);
-        if (!string.IsNullOrEmpty(progressJSON))
+        string choicesRecord = PlayerPrefs.GetString("Choices");
+        if (continueMode && PlayerPrefs.GetInt("ContinueMode") >= 1 && !string.IsNullOrEmpty(choicesRecord))
+        {
+            ReplayChoices(choicesRecord);
+        }
+        else if (!string.IsNullOrEmpty(progressJSON))
         {
             Story = new ExtendedStory(m_inkJSONAsset.text);
             Story.LoadProgress(progressJSON);
@@ -190,6 +196,30 @@ public class StoryScreen : MonoBehaviour
         m_choiceButtonsArea.FitParagraphs();
     }
 
+    /// <summary>
+    /// Rebuilds the story from its start by taking the recorded choices, one story step per digit.
+    /// </summary>
+    private void ReplayChoices(string choicesRecord)
+    {
+        ClearStory();
+        Story = new ExtendedStory(m_inkJSONAsset.text);
+        _currentChoiceCount = 0;
+
+        foreach (char choice in choicesRecord)
+        {
+            if (Story.currentChoices.Count > 0)
+            {
+                Story.ChooseChoiceIndex(choice - '1');
+            }
+            UpdateStory();
+            _currentChoiceCount++;
+        }
+
+        PlayerPrefs.DeleteKey("ContinueMode");
+        Story.SaveCurrentState();
+        CreateChoices(false, true);
+    }
+
     private IEnumerator FadeIn(float startAlpha, float endAlpha, float targetTime)
     {
         float currentTime = 0;
@@ -220,6 +250,9 @@ public class StoryScreen : MonoBehaviour
         {
             m_newestCanvas.alpha = 1;
         }
+
+        // One digit per story step, the 1-based choice taken, as the random values and replays read it.
+        PlayerPrefs.SetString("Choices", PlayerPrefs.GetString("Choices") + (choiceIndex + 1));
 
         UpdateStory(storyText);
 

@@ -87,6 +87,35 @@ public class PlayerTests
     }
 
     [Fact]
+    public void RandomValuesFollowTheChoiceHistoryAndReplayTheSame()
+    {
+        Play.Start();
+        Play.ToFirstChoice();
+        Assert.Contains("\"The path stone shows 2.\"", Play.Story("Roll for the path") + Play.Run("show"));
+        Assert.Equal("11112", PlayerPrefs.GetString("Choices"));
+        Play.Run("click Options", "click Home", "wait 1");
+        Assert.Contains("\"The path stone shows 2.\"", Play.Story("Continue") + Play.Run("show"));
+        Play.Run("click Options", "click Reset Story", "click Close", "wait 1");
+        Play.Story("Continue", "Close Image", "Continue", "Continue", "Look around first");
+        Assert.Contains("\"The path stone shows 6.\"", Play.Story("Roll for the path") + Play.Run("show"));
+        Assert.Equal("111132", PlayerPrefs.GetString("Choices"));
+    }
+
+    [Fact]
+    public void UndoTakesTheStoryBackOneStep()
+    {
+        Play.Start();
+        Play.ToFirstChoice();
+        Play.Story("Walk in together");
+        Assert.Contains("A thorn bush scratches you.", Play.Run("show"));
+        var undone = Play.Run("click Undo", "wait 1", "show");
+        Assert.DoesNotContain("A thorn bush scratches you.", undone);
+        Assert.Contains("\"I will keep watch.\"\nKAHA\n(image: Kaha)\n[Walk in together]", undone.Replace("\r", ""));
+        Assert.Equal("1111", PlayerPrefs.GetString("Choices"));
+        Assert.False(PlayerPrefs.HasKey("ContinueMode"));
+    }
+
+    [Fact]
     public void ContinueRestoresTheCachedParagraphs()
     {
         Play.Start();
