@@ -61,17 +61,26 @@ public static class Player
         var canvas = go.GetComponent<Canvas>();
         if (!go.activeSelf || canvas && !canvas.enabled) yield break;
         yield return go;
-        if (go.GetComponent<Selectable>()) yield break;
         foreach (Transform child in go.transform)
             foreach (var inner in Visible(child.gameObject)) yield return inner;
     }
 
     static IEnumerable<GameObject> Visible() { return Engine.roots.ToList().SelectMany(Visible); }
 
+    static Selectable Owner(Transform t)
+    {
+        for (; t != null; t = t.parent)
+            if (t.GetComponent<Selectable>()) return t.GetComponent<Selectable>();
+        return null;
+    }
+
+    // A button's own texts; a button inside another is named after it too: "Chapter 1 > Unlock".
     static string Label(GameObject go)
     {
-        return string.Join(" ", go.GetComponentsInChildren<TMP_Text>().Where(t => t.isActiveAndEnabled && t.text.Length > 0)
-            .Select(t => HtmlRemoval.StripTags(t.text).Trim()));
+        var own = go.GetComponent<Selectable>();
+        var outer = Owner(go.transform.parent);
+        return (outer ? Label(outer.gameObject) + " > " : "") + string.Join(" ", go.GetComponentsInChildren<TMP_Text>()
+            .Where(t => t.isActiveAndEnabled && t.text.Length > 0 && Owner(t.transform) == own).Select(t => HtmlRemoval.StripTags(t.text).Trim()));
     }
 
     static void Show()
@@ -85,7 +94,7 @@ public static class Player
             var image = go.GetComponent<Image>();
             if (button) Console.WriteLine("[" + Label(go) + "]" + (button.interactable ? "" : " (disabled)"));
             else if (toggle) Console.WriteLine(Label(go) + ": " + (toggle.isOn ? "on" : "off"));
-            else if (text && text.enabled && text.text.Length > 0) Console.WriteLine(text.text);
+            else if (text && text.enabled && text.text.Length > 0 && !Owner(go.transform)) Console.WriteLine(text.text);
             else if (image && image.enabled && image.sprite) Console.WriteLine("(image: " + image.sprite.name + ")");
         }
     }
@@ -96,7 +105,7 @@ public static class Player
         {
             var button = go.GetComponent<Button>();
             var toggle = go.GetComponent<Toggle>();
-            if (!Label(go).Contains(label)) continue;
+            if ((!button && !toggle) || !Label(go).Contains(label)) continue;
             if (button && button.enabled && button.interactable) { button.onClick.Invoke(); return; }
             if (toggle && toggle.interactable) { toggle.isOn = !toggle.isOn; return; }
         }

@@ -58,6 +58,7 @@ static class Scenes
             var scroll = Add<ScrollRect>(Node("Scroll View", canvas.transform, 1080, 1500));
             var content = Node("Content", scroll.transform, 1080, 0);
             Add<VerticalLayoutGroup>(content);
+            Add<DisableOffscreenChildren>(content, "scrollRect", scroll);
             Button(canvas.transform, "Close", helper, "CloseGlossary");
             Button(canvas.transform, "Home", helper, "CloseGlossaryGoHome");
             var loader = Add<TextLoader>(go, "_textAsset", Resources.Load<TextAsset>("Glossary"), "_textPanelTemplate", textPanel, "_content", content.transform);
@@ -169,7 +170,6 @@ static class Scenes
         var scroll = Add<ScrollRect>(Node("Scroll View", root.transform, 1080, 1400));
         var buttons = Node("Buttons", scroll.transform, 1080, 0);
         Add<VerticalLayoutGroup>(buttons);
-        Add<DisableOffscreenChildren>(buttons, "scrollRect", scroll);
 
         var debug = Node("Debug", root.transform);
         Add<DisableWhenNotInEditor>(debug);

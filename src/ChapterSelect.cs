@@ -38,6 +38,7 @@ public class ChapterSelect : MonoBehaviour
 		ScriptVersionCheck();
 		CreateChapterButtons();
 		RefreshChapterButtons();
+		_debug_AddUnlockButtons.AddUnlockButtons();
 	}
 
 	private void CreateChapterButtons()
@@ -63,6 +64,7 @@ public class ChapterSelect : MonoBehaviour
 						var chapterName = chapter.Trim();
 						CreateChapterButtonFromString(chapterName);
 					}
+					PlayerPrefs.SetString("ChapterNames", string.Join(",", m_chapterNames));
 
 					break;
 			}
@@ -77,6 +79,7 @@ public class ChapterSelect : MonoBehaviour
 
 		ChapterButton newButton = Instantiate(m_buttonPrefab, m_buttonArea.transform);
 		m_buttonsCreated.Add(chapterName, newButton);
+		m_chapterNames.Add(chapterName);
 
 		newButton.text.text = chapterName;
 
@@ -84,7 +87,7 @@ public class ChapterSelect : MonoBehaviour
 		newButton.button.interactable = false;
 	}
 
-	private void RefreshChapterButtons()
+	internal void RefreshChapterButtons()
 	{
 		string savedChaptersString = PlayerPrefs.GetString(ExtendedStory._chapterSaveKeysPlayerPrefString);
 

@@ -16,6 +16,32 @@ public class Debug_AddUnlockButtons : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Gives each chapter button a copy of the template that opens the story at that chapter.
+	/// </summary>
+	internal void AddUnlockButtons()
+	{
+		foreach (var chapterButton in _chapterSelect.m_buttonsCreated)
+		{
+			string chapterName = chapterButton.Key;
+			Button unlockButton = Instantiate(_buttomTemplate, chapterButton.Value.transform);
+			unlockButton.gameObject.SetActive(true);
+			unlockButton.onClick.AddListener(() => OpenStoryAtChapter(chapterName));
+		}
+	}
+
+	/// <summary>
+	/// Stores the default choices up to the chapter, then opens the story in continue mode, whose
+	/// replay of those choices lands there.
+	/// </summary>
+	private void OpenStoryAtChapter(string chapterName)
+	{
+		MakeDefaultChoicesUntilChapter(chapterName);
+		PlayerPrefs.SetInt("ContinueMode", 1);
+		PlayerPrefs.SetString(ExtendedStory._progressPlayerPrefKeyToLoad, ExtendedStory._continueSavePlayerPrefString);
+		SceneTracker.ChangeScene("Story Mode");
+	}
+
+	/// <summary>
 	/// Plays a fresh story from the start, taking choice 0 unless a hint says otherwise, until it
 	/// reaches a chapter line whose text equals chapterName. That path is then stored under
 	/// "Choices". If the story ends first, nothing is stored.

@@ -11,6 +11,8 @@ public class Debug_UnlockAllChapters : MonoBehaviour
 
 	public void DebugUnlock()
 	{
+		PlayStoryThrough();
+		_chapterSelect.RefreshChapterButtons();
 	}
 
 	/// <summary>

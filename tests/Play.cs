@@ -44,6 +44,12 @@ static class Play
         return Story("Begin", "Continue", "Close Image", "Continue", "Continue");
     }
 
+    /// <summary>From the title: begin (saving chapter 1), then home and the chapter select.</summary>
+    public static string ToChapterSelect()
+    {
+        return Story("Begin") + Run("click Options", "click Home", "wait 1", "click Chapters", "wait 1");
+    }
+
     /// <summary>From the first choice to the end of chapter 1.</summary>
     public static readonly string[] ChapterOneEnd = { "Walk in together", "Continue", "Continue", "Continue", "Continue" };
 

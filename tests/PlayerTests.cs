@@ -148,13 +148,35 @@ public class PlayerTests
     public void ChapterSelectUnlocksSavedChaptersAndOpensThem()
     {
         Play.Start();
-        Play.Story("Begin", "Continue", "Close Image");
-        Play.Run("click Options", "click Home", "wait 1", "click Chapters", "wait 1");
+        Play.ToChapterSelect();
         var select = Play.Run("show");
-        Assert.Contains("[Chapter 1]\n[Chapter 2] (disabled)\n[Chapter 3] (disabled)", select.Replace("\r", ""));
+        Assert.Contains("[Chapter 1]\n[Chapter 1 > Unlock]\n[Chapter 2] (disabled)\n[Chapter 2 > Unlock]\n[Chapter 3] (disabled)", select.Replace("\r", ""));
         Play.Run("click Chapter 1", "wait 1");
         Assert.Contains("== Story Mode ==", Play.Run("show"));
         Assert.Equal("ChapterSave:Chapter 1", PlayerPrefs.GetString("ProgressKeyToLoad"));
+    }
+
+    [Fact]
+    public void UnlockAllChaptersPlaysTheStoryThroughAndUnlocksEveryChapter()
+    {
+        Play.Start();
+        Play.ToChapterSelect();
+        Assert.Equal("Chapter 1,Chapter 2,Chapter 3", PlayerPrefs.GetString("ChapterNames"));
+        var unlocked = Play.Run("click Unlock All Chapters", "show");
+        Assert.Contains("[Chapter 1]\n[Chapter 1 > Unlock]\n[Chapter 2]\n[Chapter 2 > Unlock]\n[Chapter 3]\n", unlocked.Replace("\r", ""));
+        Assert.True(PlayerPrefs.HasKey("EndOfGameSave"));
+    }
+
+    [Fact]
+    public void AChaptersDebugButtonOpensTheStoryAtThatChapter()
+    {
+        Play.Start();
+        Play.ToChapterSelect();
+        Play.Run("click Chapter 2 > Unlock", "wait 1");
+        var story = Play.Run("show");
+        Assert.Contains("== Story Mode ==", story);
+        Assert.Contains("Chapter 2\n[Continue]", story.Replace("\r", ""));
+        Assert.Contains("The cave is cold.", Play.Story("Continue") + Play.Run("show"));
     }
 
     [Fact]
@@ -191,7 +213,7 @@ public class PlayerTests
         Play.Start();
         var open = Play.Run("click Glossary", "show");
         Assert.Contains("<b>Lantern</b>\nA lamp that keeps the dark away.", open.Replace("\r", ""));
-        Assert.Equal(2, GlossaryManager.Instance._glossaryTextLoader._termTextPanelMap.Count);
+        Assert.Equal(6, GlossaryManager.Instance._glossaryTextLoader._termTextPanelMap.Count);
         Assert.DoesNotContain("Lantern", Play.Run("click Close", "show"));
     }
 
@@ -321,6 +343,19 @@ public class PlayerTests
         Assert.Contains("Mana\n20", Play.Run("show").Replace("\r", ""));
         Play.Run("click Options", "click Home", "wait 1", "click Chapters", "wait 1", "click Unlock Gallery");
         Assert.StartsWith("Whiro,Hura,Maia", PlayerPrefs.GetString("Characters"));
+    }
+
+    [Fact]
+    public void OffscreenGlossaryTermsFarAboveTheScreenAreRemoved()
+    {
+        Play.Start();
+        Play.Run("click Glossary");
+        var content = GlossaryManager.Instance._glossaryTextLoader._termTextPanelMap["Lantern"].transform.parent;
+        Assert.Equal(6, content.childCount);
+        ((RectTransform)content).anchoredPosition = new Vector2(0, 1920 + 4 * content.GetChild(0).GetComponent<RectTransform>().sizeDelta.y - 1);
+        Play.Run("wait 1");
+        Assert.Equal(4, content.childCount);
+        Assert.Equal("Stone", content.GetChild(2).name);
     }
 
     [Fact]
