@@ -33,6 +33,7 @@ public class ParagraphPanel : MonoBehaviour
     [Header("Optional Components, Spawned From Prefabs")]
     [Header("Fullscreen Image Button")]
     [SerializeField] internal FullScreenImageButton _fullscreenImageButton = null;
+    internal string _fullImageName;
 
     [Header("Mini Image")]
     [SerializeField] internal MiniImagePanel _miniImagePanel;
@@ -127,7 +128,13 @@ public class ParagraphPanel : MonoBehaviour
         _paragraphText.color = new Color(textColor.r, textColor.g, textColor.b, _paragraphText.color.a);
     }
 
+    /// <summary>
+    /// Opens this paragraph's full image again, hiding the button's image and the choices while it shows.
+    /// </summary>
     public void DisplayFullscreenImage() {
+        _holder._storyScreen.AddFullImage(_fullImageName, this);
+        _fullscreenImageButton._fullScreenImageButtonImage.GetComponent<Canvas>().enabled = false;
+        _holder._storyScreen.m_choiceButtonsArea.GetComponent<CanvasGroup>().alpha = 0;
     }
 
     // make sure image and text line up with top line of paragraph

@@ -730,6 +730,10 @@ public class StoryScreen : MonoBehaviour
 
         if (fullScreenImageName != null)
         {
+            row._fullImageName = fullScreenImageName;
+            row._fullscreenImageButton = Instantiate(m_fullImageButtonPrefab, row.transform);
+            row._fullscreenImageButton._fullScreenImageButton.onClick.AddListener(row.DisplayFullscreenImage);
+
             if (!m_loading)
             {
                 AddFullImage(fullScreenImageName, row);

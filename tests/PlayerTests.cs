@@ -67,6 +67,22 @@ public class PlayerTests
     }
 
     [Fact]
+    public void AParagraphsImageButtonOpensItsFullImageAgain()
+    {
+        Play.Start();
+        Play.Story("Begin", "Continue", "Close Image");
+        var choices = Play.Find<ChoicesParagraphHolder>().GetComponent<CanvasGroup>();
+        var open = Play.Run("click View Image", "wait 1", "show");
+        Assert.Contains("[Close Image]\n(image: Chapter 1 Forest 1 Top)", open.Replace("\r", ""));
+        Assert.DoesNotContain("(image: Button)", open);
+        Assert.Equal(0, choices.alpha);
+        var closed = Play.Run("click Close Image", "wait 1", "show");
+        Assert.DoesNotContain("[Close Image]", closed);
+        Assert.Contains("[View Image Tap to open]\n(image: Button)", closed.Replace("\r", ""));
+        Assert.Equal(1, choices.alpha);
+    }
+
+    [Fact]
     public void StoryVariablesDriveTheHudBackgroundMusicAndUnlocks()
     {
         Play.Start();
