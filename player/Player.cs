@@ -112,8 +112,17 @@ public static class Player
         Console.WriteLine("nothing to click: " + label);
     }
 
+    // Taps the text link through the text's pointer click handlers.
     static void Link(string id)
     {
+        foreach (var text in Visible().Select(g => g.GetComponent<TMP_Text>()).Where(t => t))
+        {
+            int index = Array.FindIndex(text.textInfo.linkInfo, link => link.GetLinkID() == id);
+            if (index < 0) continue;
+            var pointer = new PointerEventData(EventSystem.current) { position = TMP_TextUtilities.LinkPosition(text, index) };
+            foreach (var handler in text.GetComponents<IPointerClickHandler>()) handler.OnPointerClick(pointer);
+            return;
+        }
         Console.WriteLine("no link: " + id);
     }
 

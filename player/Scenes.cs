@@ -42,8 +42,9 @@ static class Scenes
             var go = Node("TextPanel", null, 900, 0);
             Add<VerticalLayoutGroup>(go);
             Add<ContentSizeFitter>(go).verticalFit = ContentSizeFitter.FitMode.PreferredSize;
+            var text = Text(go.transform, "Text");
             var border = Node("Border", go.transform, 900, 0, false);
-            var panel = Add<TextPanel>(go, "_text", Text(go.transform, "Text"), "_border", Add<Image>(border));
+            var panel = Add<TextPanel>(go, "_text", text, "_border", Add<Image>(border));
             Button(border.transform, "Close", panel, "Close");
             return go;
         }).GetComponent<TextPanel>();
@@ -320,6 +321,9 @@ static class Scenes
             Add<ParagraphPanel>(go, "_image", Add<Image>(go), "_paragraphText", text, "_leftPortraitPanel", left, "_rightPortraitPanel", right,
                 "_indentRectTransform", indent.transform, "_layoutGroup", layout, "_rectTransform", go.transform, "_childLayoutGroup", main.GetComponent<VerticalLayoutGroup>(),
                 "_canvas", Add<Canvas>(go), "_canvasGroup", Add<CanvasGroup>(go), "_mainArea", main.transform, "_dialogueLeftMargin", 20f, "_dialogueRightMargin", 20f);
+            var links = new UnityCustomStringEvent();
+            links.AddPersistentListener(Add<HandleTextLink>(go), "HandleLink");
+            Add<TextLinkClick>(text.gameObject, "_onLinkClicked", links);
             return go;
         }).GetComponent<ParagraphPanel>();
     }

@@ -234,6 +234,25 @@ public class PlayerTests
     }
 
     [Fact]
+    public void StoryLinksOpenGlossaryPopupsAndAddresses()
+    {
+        Play.Start();
+        Play.ToFirstChoice();
+        Play.Story(Play.ChapterOneEnd);
+        Play.Story("Next Chapter", "Continue");
+        var popup = Play.Run("link Glossary=Lantern", "show").Replace("\r", "");
+        Assert.Contains("<b>Lantern</b>\nA lamp that keeps the dark away.\n[Close]", popup);
+        var replaced = Play.Run("link Glossary=Cave", "show");
+        Assert.Contains("<b>Cave</b>", replaced);
+        Assert.DoesNotContain("<b>Lantern</b>", replaced);
+        Assert.DoesNotContain("<b>Cave</b>", Play.Run("click Close", "show"));
+        Assert.Contains("open url: http://example.org", Play.Run("link URL=example.org"));
+        var paragraph = Play.Find<HandleTextLink>();
+        Assert.Equal("Text Link Type Not Defined: Map", Assert.Throws<System.ArgumentException>(() => paragraph.HandleLink("Map=north")).Message);
+        Assert.Throws<System.InvalidOperationException>(() => paragraph.HandleLink("URL=a=b"));
+    }
+
+    [Fact]
     public void OptionsPauseChangeFontsAndSoundsResetAndGoHome()
     {
         Play.Start();
