@@ -136,8 +136,8 @@ public class ChoicesParagraphHolder : MonoBehaviour
         newChoice._rectTransform.sizeDelta = new Vector2(width, newChoice._rectTransform.rect.y);
 
         newChoice.holder = this;
-        // New choices are inserted at the front, so list order is the reverse of creation order.
-        _choiceList.Insert(0, newChoice);
+        // List order is creation order, so the story's index of a choice picks its panel.
+        _choiceList.Add(newChoice);
         return newChoice;
     }
 

@@ -83,6 +83,17 @@ public class PlayerTests
     }
 
     [Fact]
+    public void TheChosenChoiceIsTheOneLeftFadingLast()
+    {
+        Play.Start();
+        Play.ToFirstChoice();
+        var fading = Play.Run("click Walk in together", "wait 0.5", "show");
+        Assert.Contains("[Walk in together]", fading);
+        Assert.DoesNotContain("[Roll for the path]", fading);
+        Assert.DoesNotContain("[Look around first]", fading);
+    }
+
+    [Fact]
     public void StoryVariablesDriveTheHudBackgroundMusicAndUnlocks()
     {
         Play.Start();
