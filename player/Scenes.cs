@@ -175,6 +175,7 @@ static class Scenes
         var debug = Node("Debug", root.transform);
         Add<DisableWhenNotInEditor>(debug);
         var template = Button(debug.transform, "Unlock");
+        Add<DisableWhenNotInEditor>(template.gameObject);
         template.gameObject.SetActive(false);
         var select = Add<ChapterSelect>(root, "m_inkJSONAsset", Resources.Load<TextAsset>("Story"), "m_buttonArea", buttons.transform,
             "m_buttonPrefab", Resources.Load<GameObject>("Prefabs/ChapterButton").GetComponent<ChapterButton>());
