@@ -7,13 +7,15 @@ using UnityEngine;
 static class Play
 {
     public static StringWriter Errors;
+    public static string Data;
 
-    /// <summary>Starts the game afresh and waits through the splash to the title.</summary>
-    public static string Start(bool toTitle = true)
+    /// <summary>Starts the game afresh (on a new data folder unless given one) and waits through the splash to the title.</summary>
+    public static string Start(bool toTitle = true, string data = null)
     {
         Errors = new StringWriter();
         Console.SetError(Errors);
-        string output = Capture(() => Player.Start(Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName())));
+        Data = data ?? Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
+        string output = Capture(() => Player.Start(Data));
         return toTitle ? output + Run("wait 2.5") : output;
     }
 

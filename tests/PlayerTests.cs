@@ -147,10 +147,12 @@ public class PlayerTests
     {
         Play.Start();
         Play.ToFirstChoice();
-        Play.Run("click Options", "click Home", "wait 1");
+        Assert.Equal("0;1;2;3", PlayerPrefs.GetString("SavedParagraphs"));
+        Play.Start(true, Play.Data);
         var restored = Play.Story("Continue") + Play.Run("show");
-        Assert.Contains("\"I will keep watch.\"", restored);
-        Assert.Contains("[Walk in together]", restored);
+        Assert.Contains("Chapter 1\nThe forest gate stands open.\nMAIA\n(image: Maia)\n\"We should go in before dark.\"", restored.Replace("\r", ""));
+        Assert.Contains("\"I will keep watch.\"\nKAHA\n(image: Kaha)\n[Walk in together]", restored.Replace("\r", ""));
+        Assert.Contains("Load Cached", Play.Errors.ToString());
     }
 
     static void ToEnd()
@@ -210,6 +212,8 @@ public class PlayerTests
     public void GalleryPagesSwipesAndOpensFullImages()
     {
         Play.Start();
+        Assert.Contains("(image: Read Further 1 Top)\n<align=center>2 Remaining\nRead further to unlock more.", Play.Run("click Gallery", "wait 1", "show").Replace("\r", ""));
+        Play.Run("click Back", "wait 1");
         Play.Story("Begin", "Continue");
         Play.Run("click Options", "click Home", "wait 1", "click Gallery", "wait 1");
         Assert.Contains("The Forest Gate\n1/2", Play.Run("show").Replace("\r", ""));
