@@ -79,9 +79,10 @@ static class Scenes
             var option = Add<FontSizeOption>(fontSize);
             var group = Add<ToggleGroup>(fontSize);
             var sizeButton = Button(fontSize.transform, "Medium");
-            With(option, "_button", sizeButton, "_buttonText", LabelOf(sizeButton));
+            var sizeToggles = new System.Collections.Generic.List<Toggle>();
             for (int i = 0; i < FontSizeOption._fontLabelSizeMap.Count; i++)
-                ToggleList(option).Add(Toggle(fontSize.transform, FontSizeOption._fontLabelSizeMap.Keys[i].ToString().Replace("_", " "), option, "SetFontSizeIndex", i, group));
+                sizeToggles.Add(Toggle(fontSize.transform, FontSizeOption._fontLabelSizeMap.Keys[i].ToString().Replace("_", " "), option, "SetFontSizeIndex", i, group));
+            With(option, "_button", sizeButton, "_buttonText", LabelOf(sizeButton), "_toggleList", sizeToggles);
             var fontToggle = Node("Accessibility Font", menu.transform);
             var changeFont = Add<ChangeFontOption>(fontToggle);
             With(changeFont, "toggle", Toggle(fontToggle.transform, "Accessibility Font", changeFont, "ToggleAccessibilityFont"));
@@ -109,12 +110,6 @@ static class Scenes
             go.GetComponent<Button>().onClick.AddPersistentListener(Add<ChapterButton>(go), "OpenChapter");
             return go;
         });
-    }
-
-    static System.Collections.Generic.List<Toggle> ToggleList(FontSizeOption option)
-    {
-        var field = typeof(FontSizeOption).GetField("_toggleList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-        return (System.Collections.Generic.List<Toggle>)field.GetValue(option);
     }
 
     static GameObject BackButton(Transform parent)

@@ -98,8 +98,7 @@ public class PlayerTests
     {
         Play.Start();
         Play.ToFirstChoice();
-        Assert.Equal("Theme", SoundManager.Instance.GetType().GetField("musicSource", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .GetValue(SoundManager.Instance) is AudioSource music ? music.clip.name : null);
+        Assert.Equal("Theme", SoundManager.Instance.GetComponentsInChildren<AudioSource>()[0].clip.name);
         var hit = Play.Story("Walk in together");
         Assert.Contains("vibrate 0.15 s", hit);
         Assert.Contains("Health\n2\nof\n3", Play.Run("show").Replace("\r", ""));
