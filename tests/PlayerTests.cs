@@ -154,6 +154,21 @@ public class PlayerTests
         Assert.Contains("Load Cached", Play.Errors.ToString());
     }
 
+    [Fact]
+    public void AStoryRebuiltAcrossAChapterCachesNoParagraphItClearedAway()
+    {
+        Play.Start();
+        Play.ToFirstChoice();
+        Play.Story(Play.ChapterOneEnd);
+        Play.Story("Next Chapter", "Continue");
+        Play.Run("click Options", "click Home", "wait 1");
+        Play.Story("Continue");
+        Play.Start(true, Play.Data);
+        var restored = Play.Story("Continue") + Play.Run("show");
+        Assert.DoesNotContain("The first night falls.", restored);
+        Assert.Contains("Chapter 2\nThe cave is cold.", restored.Replace("\r", ""));
+    }
+
     static void ToEnd()
     {
         Play.ToFirstChoice();
@@ -337,14 +352,11 @@ public class PlayerTests
     [Fact]
     public void ScenesPlayTheirMusicAndButtonsTheirSound()
     {
-        Play.Start();
-        var sources = SoundManager.Instance.GetComponentsInChildren<AudioSource>();
-        Assert.Equal("Menu", sources[0].clip.name);
-        Play.Run("click Website");
-        Assert.Equal("Click", sources[2].clip.name);
-        Play.Story("Begin", "Continue");
-        Assert.Equal("Theme", sources[0].clip.name);
-        Play.Run("click Options", "click Home", "wait 1");
+        Assert.Contains("play Menu", Play.Start());
+        Assert.Contains("play Click", Play.Run("click Website"));
+        Assert.Contains("play Theme", Play.Story("Begin", "Continue"));
+        var muted = Play.Run("click Options", "click Music Sound", "click Home", "wait 1");
+        Assert.DoesNotContain("play Menu", muted);
         Engine.Set(Play.Find<ButtonSound>(), "_soundClip", null);
         Play.Run("click Continue");
         Assert.Contains("Warning: Button Story Has No Sound Clip But Is Trying To Play Sound", Play.Errors.ToString());

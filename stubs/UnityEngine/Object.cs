@@ -109,8 +109,9 @@ namespace UnityEngine
         [NonSerialized] internal GameObject go;
         [NonSerialized] internal bool awoken, started, live;
 
-        public GameObject gameObject { get { return go; } }
-        public Transform transform { get { return go.transform; } }
+        // A destroyed component's gameObject and transform throw, as in Unity.
+        public GameObject gameObject { get { return Live().go; } }
+        public Transform transform { get { return Live().go.transform; } }
         public string tag { get { return go.tag; } }
         public override string name { get { return go.name; } set { go.name = value; } }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
@@ -118,6 +119,17 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
+
+        Component Live()
+        {
+            if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+            return this;
+        }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class Behaviour : Component

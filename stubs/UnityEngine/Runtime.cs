@@ -236,7 +236,12 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         bool paused;
 
-        public void Play() { time = 0; isPlaying = clip; paused = false; }
+        // The speaker: a clip started on a source that is not muted is printed.
+        public void Play()
+        {
+            time = 0; isPlaying = clip; paused = false;
+            if (isPlaying && !mute) Console.WriteLine("play " + clip.name);
+        }
         public void Pause() { paused = isPlaying; isPlaying = false; }
         public void UnPause() { isPlaying |= paused; paused = false; }
         public void Stop() { isPlaying = paused = false; time = 0; }
