@@ -172,7 +172,8 @@ public class StoryScreen : MonoBehaviour
                 _paragraphHolder.LoadCachedParagraphs();
             }
 
-            var lastText = Story.canContinue ? Story.Continue() : Story.currentText;
+            // The cache already shows the continue save's newest line; a chapter save's first line is shown here.
+            var lastText = !continueMode ? UpdateStory() : Story.canContinue ? Story.Continue() : Story.currentText;
             CreateChoices(false, true);
         }
         else
@@ -481,6 +482,7 @@ public class StoryScreen : MonoBehaviour
     {
         string initialChapter = m_curChapter;
         string nextText = string.Empty;
+        int choiceTaken = 0;
 
         while (initialChapter == m_curChapter)
         {
@@ -488,11 +490,15 @@ public class StoryScreen : MonoBehaviour
             {
                 int choiceToJump = UnityEngine.Random.Range(0, Story.currentChoices.Count);
                 Story.ChooseChoiceIndex(choiceToJump);
+                choiceTaken = choiceToJump;
 
                 Story.SaveCurrentState();
             }
             if (Story.canContinue)
             {
+                // Recorded as ContinueStory records a step: the 1-based choice taken before it.
+                PlayerPrefs.SetString("Choices", PlayerPrefs.GetString("Choices") + (choiceTaken + 1));
+                choiceTaken = 0;
                 nextText = Story.Continue().Trim();
                 string tag = string.Empty;
                 foreach (string itr in Story.currentTags)
@@ -500,6 +506,11 @@ public class StoryScreen : MonoBehaviour
                     tag = itr.ToLower();
                     if (tag == "chapter")
                     {
+                        if (m_curChapter == m_requestChapter)
+                        {
+                            m_nextRequestChapter = nextText;
+                            m_requestChapter = nextText;
+                        }
                         m_curChapter = nextText;
                         if (m_curChapter == m_requestChapter)
                         {
@@ -524,6 +535,7 @@ public class StoryScreen : MonoBehaviour
                                     nextSelectionNumber = int.Parse(num) - 1;
                                 }
                                 Story.ChooseChoiceIndex(nextSelectionNumber);
+                                choiceTaken = nextSelectionNumber;
                                 Story.SaveCurrentState();
                             }
                             catch (Exception e)

@@ -195,7 +195,9 @@ public class PlayerTests
         var select = Play.Run("show");
         Assert.Contains("[Chapter 1]\n[Chapter 1 > Unlock]\n[Chapter 2] (disabled)\n[Chapter 2 > Unlock]\n[Chapter 3] (disabled)", select.Replace("\r", ""));
         Play.Run("click Chapter 1", "wait 1");
-        Assert.Contains("== Story Mode ==", Play.Run("show"));
+        var opened = Play.Run("show").Replace("\r", "");
+        Assert.Contains("== Story Mode ==", opened);
+        Assert.Contains("The forest gate stands open.\n[View Image Tap to open]", opened);
         Assert.Equal("ChapterSave:Chapter 1", PlayerPrefs.GetString("ProgressKeyToLoad"));
     }
 
@@ -401,7 +403,11 @@ public class PlayerTests
         Play.Run("click Skip Chapter", "wait 1");
         Assert.Contains("[Begin Chapter]", Play.Run("show"));
         Play.Story("Begin Chapter");
-        Assert.Contains("Mana\n20", Play.Run("show").Replace("\r", ""));
+        var skipped = Play.Run("show").Replace("\r", "");
+        Assert.Contains("Mana\n20", skipped);
+        Assert.Contains("The cave is cold.", skipped);
+        Play.Run("click Options", "click Home", "wait 1");
+        Assert.Contains("The cave is cold.", Play.Story("Continue") + Play.Run("show"));
         Play.Run("click Options", "click Home", "wait 1", "click Chapters", "wait 1", "click Unlock Gallery");
         Assert.StartsWith("Whiro,Hura,Maia", PlayerPrefs.GetString("Characters"));
     }
