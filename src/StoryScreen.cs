@@ -124,9 +124,9 @@ public class StoryScreen : MonoBehaviour
 
         Story = new ExtendedStory(m_inkJSONAsset.text);
         
-        ContinueStory(Story.currentText);
-
         Story.SaveCurrentState();
+
+        ContinueStory(Story.currentText);
     }
 
     private IEnumerator LoadStory(bool isChapterProgression)
@@ -212,12 +212,12 @@ public class StoryScreen : MonoBehaviour
             {
                 Story.ChooseChoiceIndex(choice - '1');
             }
+            Story.SaveCurrentState();
             UpdateStory();
             _currentChoiceCount++;
         }
 
         PlayerPrefs.DeleteKey("ContinueMode");
-        Story.SaveCurrentState();
         CreateChoices(false, true);
     }
 

@@ -145,13 +145,21 @@ public class PlayerTests
     public void ContinueRestoresTheCachedParagraphs()
     {
         Play.Start();
-        Play.ToFirstChoice();
+        Play.Story("Begin");
+        Play.Start(true, Play.Data);
+        Assert.Contains("The forest gate stands open.", Play.Story("Continue", "Continue") + Play.Run("show"));
+        Play.Story("Close Image", "Continue", "Continue");
         Assert.Equal("0;1;2;3", PlayerPrefs.GetString("SavedParagraphs"));
         Play.Start(true, Play.Data);
         var restored = Play.Story("Continue") + Play.Run("show");
         Assert.Contains("Chapter 1\nThe forest gate stands open.\nMAIA\n(image: Maia)\n\"We should go in before dark.\"", restored.Replace("\r", ""));
         Assert.Contains("\"I will keep watch.\"\nKAHA\n(image: Kaha)\n[Walk in together]", restored.Replace("\r", ""));
         Assert.Contains("Load Cached", Play.Errors.ToString());
+        Play.Story("Roll for the path");
+        Play.Run("click Options", "click Home", "wait 1");
+        Play.Story("Continue");
+        Play.Start(true, Play.Data);
+        Assert.Contains("vibrate 0.15 s", Play.Story("Continue", "Continue"));
     }
 
     [Fact]
