@@ -236,13 +236,13 @@ public class PlayerTests
     public void GalleryPagesSwipesAndOpensFullImages()
     {
         Play.Start();
-        Assert.Contains("(image: Read Further 1 Top)\n<align=center>2 Remaining\nRead further to unlock more.", Play.Run("click Gallery", "wait 1", "show").Replace("\r", ""));
+        Assert.Contains("(image: Read Further 1 Top)\n<align=center>39 Remaining\nRead further to unlock more.", Play.Run("click Gallery", "wait 1", "show").Replace("\r", ""));
         Play.Run("click Back", "wait 1");
         Play.Story("Begin", "Continue");
         Play.Run("click Options", "click Home", "wait 1", "click Gallery", "wait 1");
-        Assert.Contains("The Forest Gate\n1/2", Play.Run("show").Replace("\r", ""));
-        Assert.Contains("1 Remaining", Play.Run("swipe left", "show"));
-        Assert.Contains("1/2", Play.Run("swipe right", "show"));
+        Assert.Contains("The Forest Gate\n1/39", Play.Run("show").Replace("\r", ""));
+        Assert.Contains("38 Remaining", Play.Run("swipe left", "show"));
+        Assert.Contains("1/39", Play.Run("swipe right", "show"));
         var open = Play.Run("tap", "wait 1", "show");
         Assert.Contains("[Close Image]\n(image: Chapter 1 Forest 1 Top)\n(image: Chapter 1 Forest 2 Bottom)", open.Replace("\r", ""));
         Assert.DoesNotContain("[Close Image]", Play.Run("click Close Image", "wait 1", "show"));
@@ -259,7 +259,7 @@ public class PlayerTests
         Assert.Contains("LOCKED\nRead further to unlock.", Play.Run("swipe left", "swipe left", "show").Replace("\r", ""));
         Assert.Equal(Color.black.r, gallery.m_portrait.color.r);
         Assert.Equal("Silhouette", gallery.m_portrait.material.name);
-        Assert.Contains("Maia", Play.Run("swipe left", "show"));
+        Assert.Contains("(image: Ariana)", Play.Run("swipe right", "swipe right", "swipe right", "show"));
     }
 
     [Fact]
@@ -418,6 +418,14 @@ public class PlayerTests
         Assert.Contains("The cave is cold.", Play.Story("Continue") + Play.Run("show"));
         Play.Run("click Options", "click Home", "wait 1", "click Chapters", "wait 1", "click Unlock Gallery");
         Assert.StartsWith("Whiro,Hura,Maia", PlayerPrefs.GetString("Characters"));
+        int logged = Play.Errors.ToString().Length;
+        var images = Play.Run("click Back", "wait 1", "click Gallery", "wait 1") + string.Concat(Enumerable.Range(0, 39).Select(_ => Play.Run("swipe left", "show")));
+        Assert.Contains("38/39", images);
+        Assert.Contains("1 Remaining", images);
+        var characters = Play.Run("click Back", "wait 1", "click Characters", "wait 1") + string.Concat(Enumerable.Range(0, 16).Select(_ => Play.Run("swipe left", "show")));
+        Assert.Contains("Ariana", characters);
+        Assert.DoesNotContain("Error: ", Play.Errors.ToString().Substring(logged));
+        Assert.DoesNotContain("Exception: ", Play.Errors.ToString().Substring(logged));
     }
 
     [Fact]
