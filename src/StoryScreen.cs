@@ -158,7 +158,7 @@ public class StoryScreen : MonoBehaviour
         bool continueMode = playerPrefKeyToLoad == ExtendedStory._continueSavePlayerPrefString;
         string progressJSON = PlayerPrefs.GetString(playerPrefKeyToLoad);
         string choicesRecord = PlayerPrefs.GetString("Choices");
-        if (continueMode && PlayerPrefs.GetInt("ContinueMode") >= 1 && !string.IsNullOrEmpty(choicesRecord))
+        if (continueMode && PlayerPrefs.GetInt("ContinueMode") >= 1 && !string.IsNullOrEmpty(choicesRecord) && !string.IsNullOrEmpty(progressJSON))
         {
             ReplayChoices(choicesRecord);
         }

@@ -307,7 +307,12 @@ public class PlayerTests
         Assert.True(Play.Find<StoryScreen>().enabled);
         Play.Run("click Options", "click Reset Story", "click Close", "wait 1");
         Assert.Contains("Chapter 1\n[Continue]", Play.Run("show").Replace("\r", ""));
+        Play.Story("Continue");
         Assert.Contains("== Scene_Home ==", Play.Run("click Options", "click Home", "wait 1", "show"));
+        Play.Run("click Options", "click Reset Story", "click Close");
+        var fresh = Play.Story("Continue") + Play.Run("show");
+        Assert.Contains("Chapter 1\n[Continue]", fresh.Replace("\r", ""));
+        Assert.DoesNotContain("The forest gate stands open.", fresh);
     }
 
     [Fact]
