@@ -55,5 +55,13 @@ static class Play
     /// <summary>From the first choice to the end of chapter 1.</summary>
     public static readonly string[] ChapterOneEnd = { "Walk in together", "Continue", "Continue", "Continue", "Continue" };
 
+    /// <summary>From the title: play chapter 1 through and begin chapter 2.</summary>
+    public static void ToChapterTwo()
+    {
+        ToFirstChoice();
+        Story(ChapterOneEnd);
+        Story("Next Chapter", "Continue");
+    }
+
     public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 }

@@ -166,9 +166,7 @@ public class PlayerTests
     public void AStoryRebuiltAcrossAChapterCachesNoParagraphItClearedAway()
     {
         Play.Start();
-        Play.ToFirstChoice();
-        Play.Story(Play.ChapterOneEnd);
-        Play.Story("Next Chapter", "Continue");
+        Play.ToChapterTwo();
         Play.Run("click Options", "click Home", "wait 1");
         Play.Story("Continue");
         Play.Start(true, Play.Data);
@@ -179,9 +177,8 @@ public class PlayerTests
 
     static void ToEnd()
     {
-        Play.ToFirstChoice();
-        Play.Story(Play.ChapterOneEnd);
-        Play.Story("Next Chapter", "Continue", "Wait in the dark", "Next Chapter", "Continue", "Continue");
+        Play.ToChapterTwo();
+        Play.Story("Wait in the dark", "Next Chapter", "Continue", "Continue");
     }
 
     [Fact]
@@ -276,9 +273,7 @@ public class PlayerTests
     public void StoryLinksOpenGlossaryPopupsAndAddresses()
     {
         Play.Start();
-        Play.ToFirstChoice();
-        Play.Story(Play.ChapterOneEnd);
-        Play.Story("Next Chapter", "Continue");
+        Play.ToChapterTwo();
         var popup = Play.Run("link Glossary=Lantern", "show").Replace("\r", "");
         Assert.Contains("<b>Lantern</b>\nA lamp that keeps the dark away.\n[Close]", popup);
         var replaced = Play.Run("link Glossary=Cave", "show");
@@ -319,9 +314,7 @@ public class PlayerTests
     public void AudioControlsPlayPauseAndReplayLongSounds()
     {
         Play.Start();
-        Play.ToFirstChoice();
-        Play.Story(Play.ChapterOneEnd);
-        Play.Story("Next Chapter", "Continue");
+        Play.ToChapterTwo();
         Assert.Contains("0\n04\n[Replay]", Play.Run("show").Replace("\r", ""));
         var source = SoundManager.Instance.GetStorySFXAudioSource();
         Assert.True(source.isPlaying);
