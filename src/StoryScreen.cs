@@ -206,13 +206,17 @@ public class StoryScreen : MonoBehaviour
         Story = new ExtendedStory(m_inkJSONAsset.text);
         _currentChoiceCount = 0;
 
-        foreach (char choice in choicesRecord)
+        for (int step = 0; step < choicesRecord.Length; step++)
         {
             if (Story.currentChoices.Count > 0)
             {
-                Story.ChooseChoiceIndex(choice - '1');
+                Story.ChooseChoiceIndex(choicesRecord[step] - '1');
             }
-            Story.SaveCurrentState();
+            // The continue save stands before the newest line, as a clicked step takes it.
+            if (step == choicesRecord.Length - 1)
+            {
+                Story.SaveCurrentState();
+            }
             UpdateStory();
             _currentChoiceCount++;
         }
@@ -252,14 +256,21 @@ public class StoryScreen : MonoBehaviour
             m_newestCanvas.alpha = 1;
         }
 
-        // One digit per story step, the 1-based choice taken, as the random values and replays read it.
-        PlayerPrefs.SetString("Choices", PlayerPrefs.GetString("Choices") + (choiceIndex + 1));
+        RecordStep(choiceIndex);
 
         UpdateStory(storyText);
 
         StartCoroutine(UpdateChoices(false, choiceIndex));
 
         Canvas.ForceUpdateCanvases();
+    }
+
+    /// <summary>
+    /// One digit per story step, the 1-based choice taken, as the random values and replays read it.
+    /// </summary>
+    private void RecordStep(int choiceIndex)
+    {
+        PlayerPrefs.SetString("Choices", PlayerPrefs.GetString("Choices") + (choiceIndex + 1));
     }
 
     internal float _paragraphHeight;
@@ -496,8 +507,7 @@ public class StoryScreen : MonoBehaviour
             }
             if (Story.canContinue)
             {
-                // Recorded as ContinueStory records a step: the 1-based choice taken before it.
-                PlayerPrefs.SetString("Choices", PlayerPrefs.GetString("Choices") + (choiceTaken + 1));
+                RecordStep(choiceTaken);
                 choiceTaken = 0;
                 nextText = Story.Continue().Trim();
                 string tag = string.Empty;
