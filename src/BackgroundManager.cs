@@ -187,7 +187,7 @@ public class BackgroundManager : MonoBehaviour
             // Promotes the faded-in sprite and its full alpha to the base image, then clears and
             // hides the twin for the next fade.
             BGFadeOutImages[i].sprite = BGFadeInImages[i].sprite;
-            BGFadeOutImages[i].color = BGFadeInImages[i].color;
+            BGFadeOutImages[i].color = new Color(BGFadeInImages[i].color.r, BGFadeInImages[i].color.g, BGFadeInImages[i].color.b, 1);
             BGFadeInImages[i].sprite = null;
             BGFadeInImages[i].color = new Color(BGFadeOutImages[i].color.r, BGFadeOutImages[i].color.g, BGFadeOutImages[i].color.b, 0);
             BGFadeInImages[i].gameObject.SetActive(false);

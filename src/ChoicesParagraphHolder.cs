@@ -71,6 +71,7 @@ public class ChoicesParagraphHolder : MonoBehaviour
 
     internal bool _choicesScrollingIn = false;
     Coroutine _fadeInCoroutine;
+    Coroutine _fadeInChoicesCoroutine;
     [SerializeField] AnimationCurve _choicesFadeInCurve;
     [SerializeField] AnimationCurve _unchosenFadeOutCurve;
     [SerializeField] AnimationCurve _chosenFadeOutCurve;
@@ -133,7 +134,7 @@ public class ChoicesParagraphHolder : MonoBehaviour
         var newChoice = Instantiate<ChoicePanel>(_choicePrefab, transform);
 
         var width = _storyScreen._paragraphHolder.GetParagraphTargetWidth();
-        newChoice._rectTransform.sizeDelta = new Vector2(width, newChoice._rectTransform.rect.y);
+        newChoice._rectTransform.sizeDelta = new Vector2(width, newChoice._rectTransform.rect.height);
 
         newChoice.holder = this;
         // List order is creation order, so the story's index of a choice picks its panel.
@@ -143,8 +144,11 @@ public class ChoicesParagraphHolder : MonoBehaviour
 
     internal void FadeInChoices()
     {
-        StopCoroutine(FadeInChoicesCoroutine());
-        StartCoroutine(FadeInChoicesCoroutine());
+        if (_fadeInChoicesCoroutine != null)
+        {
+            StopCoroutine(_fadeInChoicesCoroutine);
+        }
+        _fadeInChoicesCoroutine = StartCoroutine(FadeInChoicesCoroutine());
     }
 
     private IEnumerator FadeInChoicesCoroutine()

@@ -19,11 +19,11 @@ public class DisableOffscreenChildren : MonoBehaviour
 	
 	private void Update () 
 	{
-		// Advances one step per frame, so a batch of added children is handled over several
-		// frames.
+		// Steps one per frame towards the child count, up or down, so a batch of added or
+		// destroyed children is handled over several frames.
 		if (lastChildNum != transform.childCount)
 		{
-			lastChildNum++;
+			lastChildNum += lastChildNum < transform.childCount ? 1 : -1;
 
 			lastScrollFraction = scrollRect.normalizedPosition.y;
 			int visibleChild = GetChildIndexAtScreenPosX2(Screen.height);

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -252,7 +253,8 @@ public class Gallery : MonoBehaviour
 
         if (ret != null)
         {
-            m_spritePool.Enqueue(m_spritePool.Dequeue());
+            m_spritePool = new Queue<Sprite[]>(m_spritePool.Where(pooled => pooled != ret));
+            m_spritePool.Enqueue(ret);
         }
         else
         {
@@ -427,9 +429,9 @@ public class Gallery : MonoBehaviour
         }
         else if (m_current == items.Length - 1)
         {
-            // The placeholder page is only visited while something is still locked; once all are
-            // unlocked this wraps straight to 0.
-            if (items.Length == m_imageNames.Count)
+            // The placeholder page is only visited while something is still locked and a
+            // placeholder sprite is assigned; otherwise this wraps straight to 0.
+            if (items.Length == m_imageNames.Count || m_readFurtherImage[0] == null)
             {
                 m_current = 0;
             }
@@ -455,8 +457,8 @@ public class Gallery : MonoBehaviour
         else if (m_current == 0)
         {
             // Going back from the first item lands on the placeholder unless everything is
-            // unlocked.
-            if (items.Length == m_imageNames.Count)
+            // unlocked or no placeholder sprite is assigned.
+            if (items.Length == m_imageNames.Count || m_readFurtherImage[0] == null)
             {
                 m_current = items.Length - 1;
             }

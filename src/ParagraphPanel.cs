@@ -251,8 +251,7 @@ public class ParagraphPanel : MonoBehaviour
             portraitPanel.gameObject.SetActive(true);
 
             LayoutElement paraTextLayoutElement = _paragraphText.GetComponent<LayoutElement>();
-            // Uses the left panel's minimum height even when the portrait is on the right.
-            paraTextLayoutElement.minHeight = _leftPortraitPanel._layoutElement.minHeight;
+            paraTextLayoutElement.minHeight = portraitPanel._layoutElement.minHeight;
 
             // Resets the name label's vertical offset to 0 and keeps its x position.
             portraitPanel._nameText.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(portraitPanel._nameText.transform.GetComponent<RectTransform>().anchoredPosition.x, 0);

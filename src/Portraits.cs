@@ -108,6 +108,10 @@ public class Portraits : MonoBehaviour
                     }
                     whichCharacterMatched++;
                 }
+                if (formatted != null)
+                {
+                    break;
+                }
             }
 
             return formatted;

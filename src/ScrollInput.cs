@@ -102,6 +102,7 @@ public class ScrollInput : MonoBehaviour, IPointerDownHandler, IDragHandler, IBe
 		_isDragging = true;
 
 		_dragBeginYPos = eventData.position.y;
+		_dragCurrentYPos = eventData.position.y;
 		_dragBeginContentYPos = _content.rectTransform.anchoredPosition.y;
 	}
 

@@ -213,6 +213,8 @@ public class SoundManager : MonoBehaviour
     IEnumerator FadeOutMusic()
     {
         musicFadeState = FadeState.FadeOut;
+        // Waits a frame first, so Update divides out the same fraction that LateUpdate applied.
+        yield return null;
         // Exits early if FadeInMusic has switched the state to FadeIn.
         while (currentFadeFraction > FadeInThreshold && musicFadeState == FadeState.FadeOut)
         {
@@ -236,7 +238,7 @@ public class SoundManager : MonoBehaviour
         // Example: with MusicFadeSeconds 1 and a 0.05 start, fade-in takes about 0.95 s at 60 fps.
         while (currentFadeFraction < 1)
         {
-            currentFadeFraction += Time.deltaTime / MusicFadeSeconds;
+            currentFadeFraction = Mathf.Min(1, currentFadeFraction + Time.deltaTime / MusicFadeSeconds);
             yield return null;
         }
         currentFadeFraction = 1;

@@ -227,7 +227,7 @@ public static class StoryExtensions
         var firstArray = inputString.Split(new[] { ',' });
         // Existing saved names come after the new ones, and Distinct keeps the first occurrence,
         // so names already seen are kept and nothing is saved twice.
-        var secondArray = existingString.Split(new[] { ',' });
+        var secondArray = existingString.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
         var combinedArray = firstArray.Concat(secondArray).ToArray();
 

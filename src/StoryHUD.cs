@@ -57,6 +57,8 @@ public class StoryHUD : MonoBehaviour
 
     internal StoryScreen _storyScreen;
     List<GameObject> healthSegments = new List<GameObject>();
+    Coroutine _healthLerpCoroutine;
+    Coroutine _manaLerpCoroutine;
 
     [SerializeField]
     private float _healthManaChangeSeconds;
@@ -137,9 +139,12 @@ public class StoryHUD : MonoBehaviour
             ? 0
             : _healthManaChangeSeconds;
 
-        // A new coroutine starts on every update without stopping earlier ones, so overlapping
-        // changes can fight over the same material value.
-        StartCoroutine(LerpMaterialValue(_healthFillImage.material, "_Level", targetPercentage, targetSeconds));
+        // Stops the earlier animation first, so it cannot write its older target over this one.
+        if (_healthLerpCoroutine != null)
+        {
+            StopCoroutine(_healthLerpCoroutine);
+        }
+        _healthLerpCoroutine = StartCoroutine(LerpMaterialValue(_healthFillImage.material, "_Level", targetPercentage, targetSeconds));
     }
 
     private void RefreshManaGraphicState(bool isLoading)
@@ -152,7 +157,11 @@ public class StoryHUD : MonoBehaviour
             ? 0
             : _healthManaChangeSeconds;
 
-        StartCoroutine(LerpMaterialValue(_manaFillImage.material, "_Level", targetPercentage, targetSeconds));
+        if (_manaLerpCoroutine != null)
+        {
+            StopCoroutine(_manaLerpCoroutine);
+        }
+        _manaLerpCoroutine = StartCoroutine(LerpMaterialValue(_manaFillImage.material, "_Level", targetPercentage, targetSeconds));
 
     }
 

@@ -723,7 +723,7 @@ public class StoryScreen : MonoBehaviour
 
     internal ParagraphPanel AddStoryText(string text, Sprite miniImageSprite, AudioClip soundClip, bool displaySoundPanel, string fullScreenImageName, bool isChapterName)
     {
-        string[] splitText = text.Split(':');
+        string[] splitText = text.Split(new[] { ':' }, 2);
 
         textNum++;
 
@@ -816,7 +816,7 @@ public class StoryScreen : MonoBehaviour
             {
                 //Create Character Log
                 string chars = PlayerPrefs.GetString("Characters");
-                if (!chars.Contains(titleCaseChar))
+                if (!chars.Split(',').Contains(titleCaseChar))
                 {
                     if (!string.IsNullOrEmpty(chars))
                     {

@@ -37,9 +37,9 @@ public class Swipe : MonoBehaviour
 			if (Input.GetTouch(0).phase == TouchPhase.Began)
 			{
 				m_swipeStart = Input.GetTouch(0).position;
-				// The touch test passes Camera.main. The mouse test below passes no camera, which
-				// is what a Screen Space Overlay canvas expects.
-				if (RectTransformUtility.RectangleContainsScreenPoint(_targetRect, m_swipeStart, Camera.main))
+				// Like the mouse test below, this passes no camera, which is what a Screen Space
+				// Overlay canvas expects.
+				if (RectTransformUtility.RectangleContainsScreenPoint(_targetRect, m_swipeStart))
 				{
 					m_dragging = true;
 				}
@@ -72,7 +72,8 @@ public class Swipe : MonoBehaviour
 		}
 		#endregion
 		#region mouse drag
-		if (Input.GetMouseButton(0) && Input.mousePosition != m_lastMousePosition)
+		// Touches also drive the emulated mouse, so this runs only while no touch is down.
+		if (Input.touchCount == 0 && Input.GetMouseButton(0) && Input.mousePosition != m_lastMousePosition)
 		{
 			Movement(Input.mousePosition - m_lastMousePosition);
 			m_lastMousePosition = Input.mousePosition;

@@ -47,6 +47,7 @@ public class PlayerTests
         Play.Story("Walk in together");
         Assert.NotEqual(save, PlayerPrefs.GetString("ContinueSave"));
         Assert.Contains("A thorn bush scratches you.", Play.Run("show"));
+        Assert.Contains("\"Listen: every step from here", Play.Story("Continue", "Continue", "Continue") + Play.Run("show"));
     }
 
     [Fact]
@@ -243,6 +244,9 @@ public class PlayerTests
         var open = Play.Run("tap", "wait 1", "show");
         Assert.Contains("[Close Image]\n(image: Chapter 1 Forest 1 Top)\n(image: Chapter 1 Forest 2 Bottom)", open.Replace("\r", ""));
         Assert.DoesNotContain("[Close Image]", Play.Run("click Close Image", "wait 1", "show"));
+        Play.Find<Gallery>().m_readFurtherImage[0] = null;
+        Assert.Contains("1/39", Play.Run("swipe left", "swipe right", "show"));
+        Assert.DoesNotContain("Exception: ", Play.Errors.ToString());
     }
 
     [Fact]
@@ -363,8 +367,13 @@ public class PlayerTests
         Assert.Contains("play Menu", Play.Start());
         Assert.Contains("play Click", Play.Run("click Website"));
         Assert.Contains("play Theme", Play.Story("Begin", "Continue"));
-        var muted = Play.Run("click Options", "click Music Sound", "click Home", "wait 1");
+        var music = SoundManager.Instance.GetComponentsInChildren<AudioSource>()[0];
+        Engine.Set(SoundManager.Instance, "fadeMusic", true);
+        music.volume = 0.5f;
+        var muted = Play.Run("click Options", "click Music Sound", "click Home", "wait 3");
         Assert.DoesNotContain("play Menu", muted);
+        Assert.Equal("Menu", music.clip.name);
+        Assert.Equal(0.5f, music.volume, 3);
         Engine.Set(Play.Find<ButtonSound>(), "_soundClip", null);
         Play.Run("click Continue");
         Assert.Contains("Warning: Button Story Has No Sound Clip But Is Trying To Play Sound", Play.Errors.ToString());
