@@ -26,7 +26,7 @@ public class DisableOffscreenChildren : MonoBehaviour
 			lastChildNum += lastChildNum < transform.childCount ? 1 : -1;
 
 			lastScrollFraction = scrollRect.normalizedPosition.y;
-			int visibleChild = GetChildIndexAtScreenPosX2(Screen.height);
+			int visibleChild = GetFirstChildIndexBelowScreenPosY(Screen.height);
 
 			GameObject child = null;
 			// Destroys every child before visibleChild - 2, keeping two above the first visible
@@ -38,12 +38,10 @@ public class DisableOffscreenChildren : MonoBehaviour
 					Destroy(child);
 				}
 			}
-			for (var i = Mathf.Max(0, visibleChild - 1); i < rectTransform.childCount; i++) {
-			}
 		}
 	}
 
-	private int GetChildIndexAtScreenPosX (int screenPosY)
+	private int RaycastChildIndexAtScreenPosY (int screenPosY)
 	{
 		var pointerEvent = new UnityEngine.EventSystems.PointerEventData (UnityEngine.EventSystems.EventSystem.current) {
 			position = new Vector2(Screen.width/2, screenPosY)
@@ -70,14 +68,13 @@ public class DisableOffscreenChildren : MonoBehaviour
 	/// Returns the first active child whose world y is not above screenPosY, or -1 when none, which
 	/// destroys nothing.
 	/// </summary>
-	private int GetChildIndexAtScreenPosX2 (int screenPosY)
+	private int GetFirstChildIndexBelowScreenPosY (int screenPosY)
 	{
 		for (int i = 0; i < transform.childCount; i++) {
 			var child = transform.GetChild(i);
 			if (child.gameObject.activeSelf == false) {
 				continue;
 			}
-			float childY = child.localPosition.y;
 			float posY = child.position.y;
 
 			if (posY > screenPosY) {
