@@ -181,10 +181,6 @@ public class StoryScreen : MonoBehaviour
             StartStory();
         }
 
-        foreach (var item in Story.state.outputStream)
-        {
-        }
-
         yield return null;
         m_loading = false;
 
@@ -280,8 +276,6 @@ public class StoryScreen : MonoBehaviour
         ParagraphPanel para = null;
         triggerReviewRequest = false;
         m_scrollInit = 0;
-
-        bool yuck = !(m_curChapter == m_requestChapter && !m_loading);
 
         m_chapterEnd = false;
         bool isChapterName = false;
@@ -905,13 +899,13 @@ public class StoryScreen : MonoBehaviour
 
             string displayChapter = string.Copy(m_curChapter);
 
-            int fiftyFirstDatesIndex = displayChapter.IndexOf("<br>");
+            int lineBreakIndex = displayChapter.IndexOf("<br>");
 
-            if (fiftyFirstDatesIndex >= 0)
+            if (lineBreakIndex >= 0)
             {
-                if (displayChapter.Length > fiftyFirstDatesIndex + 4)
+                if (displayChapter.Length > lineBreakIndex + 4)
                 {
-                    displayChapter = displayChapter.Substring(fiftyFirstDatesIndex + 4);
+                    displayChapter = displayChapter.Substring(lineBreakIndex + 4);
                 }
             }
             m_currentFullImage.headerText.text = displayChapter;
@@ -929,15 +923,6 @@ public class StoryScreen : MonoBehaviour
 
     private ChoicePanel CreateChoiceButton(string _text)
     {
-        int numChoi = 0;
-        foreach (Transform child in m_choiceButtonsArea.transform)
-        {
-            if (child.gameObject && child.gameObject.activeSelf)
-            {
-                numChoi++;
-            }
-        }
-
         ChoicePanel row = m_choiceButtonsArea.AddChoice();
 
         row._choiceText.SetText(_text);
@@ -1042,7 +1027,5 @@ public class StoryScreen : MonoBehaviour
             ((RectTransform)transform).sizeDelta.y
             - hudPanelRect.anchoredPosition.y - hudPanelRect.rect.height
             - m_choiceButtonsArea._rectTransform.anchoredPosition.y - m_choiceButtonsArea._rectTransform.rect.height);
-
-        float currentTimeScale = Time.timeScale;
     }
 }
