@@ -95,8 +95,8 @@ public class BackgroundManager : MonoBehaviour
                 {
                     // Sets are loaded as "<name>_Center" and "<name>_Edge" from
                     // Resources/StoryBGs; both sides share the edge sprite.
-                    var centerSprite = Resources.Load<Sprite>(fullPath + "_Center") as Sprite;
-                    var sideSprite = Resources.Load<Sprite>(fullPath + "_Edge") as Sprite;
+                    var centerSprite = Resources.Load<Sprite>(fullPath + "_Center");
+                    var sideSprite = Resources.Load<Sprite>(fullPath + "_Edge");
 
                     centerImageFadeIn.sprite = centerSprite;
                     leftImageFadeIn.sprite = sideSprite;
@@ -112,8 +112,8 @@ public class BackgroundManager : MonoBehaviour
         {
             try
             {
-                var centerSprite = Resources.Load<Sprite>(fullPath + "_Center") as Sprite;
-                var sideSprite = Resources.Load<Sprite>(fullPath + "_Edge") as Sprite;
+                var centerSprite = Resources.Load<Sprite>(fullPath + "_Center");
+                var sideSprite = Resources.Load<Sprite>(fullPath + "_Edge");
 
                 // Skips when the centre sprite is already shown, avoiding a redundant
                 // reassignment.
@@ -136,8 +136,8 @@ public class BackgroundManager : MonoBehaviour
 
         try
         {
-            var centerSprite = Resources.Load<Sprite>(fullPath + "_Center") as Sprite;
-            var sideSprite = Resources.Load<Sprite>(fullPath + "_Edge") as Sprite;
+            var centerSprite = Resources.Load<Sprite>(fullPath + "_Center");
+            var sideSprite = Resources.Load<Sprite>(fullPath + "_Edge");
 
             // Clears coroutine before leaving, so later calls can start a new crossfade.
             if (centerImage.sprite == centerSprite) { coroutine = null; yield break; }

@@ -110,7 +110,7 @@ public class CharacterGallery : Gallery
             {
                 // The description text asset is named after the matched alternative, not the whole
                 // '@' entry.
-                string resourcesPath = string.Empty + m_resourceFolder + descriptionName;
+                string resourcesPath = m_resourceFolder + descriptionName;
                 TextAsset txtAsset = Resources.Load<TextAsset>(resourcesPath);
                 m_description.SetText(txtAsset.text);
             }

@@ -258,7 +258,7 @@ public class Gallery : MonoBehaviour
         }
         else
         {
-            string resourcesPath = string.Empty + m_resourceFolder + spriteName;
+            string resourcesPath = m_resourceFolder + spriteName;
             
             ret = Resources.LoadAll<Sprite>(resourcesPath);
             
@@ -327,7 +327,7 @@ public class Gallery : MonoBehaviour
         names = PlayerPrefs.GetString(m_userPreferenceField).Trim();
 
         items = names.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-        string resourcesPath = string.Empty + m_resourceFolder + "index";
+        string resourcesPath = m_resourceFolder + "index";
 
         TextAsset txtAsset = Resources.Load<TextAsset>(resourcesPath);
         StringReader reader = new StringReader(txtAsset.text);

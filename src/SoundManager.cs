@@ -174,7 +174,7 @@ public class SoundManager : MonoBehaviour
         _soundSource.mute = !state;
         // Persists under the enum name that Awake reads back, storing 1 for enabled and 0 for
         // muted.
-        PlayerPrefs.SetInt(string.Empty + soundType.ToString(), System.Convert.ToInt32(state));
+        PlayerPrefs.SetInt(soundType.ToString(), System.Convert.ToInt32(state));
     }
 
     #region music
