@@ -89,8 +89,8 @@ public class AudioControlPanel : MonoBehaviour
             SetBarWidth(progress);
             // At full progress the clip length is shown, since the source time may already have
             // reset to zero.
-            var ct_int = progress == 1 ? (int)_audioClip.length : (int)_audioSource.time;
-            _currentTimeDisplay.SetTime(ct_int);
+            var currentSeconds = progress == 1 ? (int)_audioClip.length : (int)_audioSource.time;
+            _currentTimeDisplay.SetTime(currentSeconds);
         }
     }
 

@@ -117,7 +117,7 @@ public class ChapterSelect : MonoBehaviour
 			{
 				// Make sure we clear it if not.
 				button._chapterPlayerPrefKey = null;
-				button.button.interactable = false; ;
+				button.button.interactable = false;
 			}
 		}
 	}

@@ -22,7 +22,7 @@ public class Debug_Undo : MonoBehaviour
 			PlayerPrefs.SetString(ExtendedStory._progressPlayerPrefKeyToLoad, ExtendedStory._continueSavePlayerPrefString);
 
 			string sceneName = SceneManager.GetActiveScene().name;
-			AsyncOperation operation = SceneManager.LoadSceneAsync(sceneName);
+			SceneManager.LoadSceneAsync(sceneName);
 		}
 	}
 }

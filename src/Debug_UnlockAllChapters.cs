@@ -57,18 +57,8 @@ public class Debug_UnlockAllChapters : MonoBehaviour
 			// Get the tags
 			foreach (var t in story.currentTags.ToArray())
 			{
-				string tagValue;
-
 				// Break the tag into its parts
 				string[] tagParts = t.Split(':');
-
-
-				// If it has 2 parts, we have a type and a value
-				if (tagParts.Length == 2)
-				{
-					// strip off any whitespace
-					tagValue = tagParts[1].Trim();
-				}
 
 				// Determine what the tag is telling us to do with the tagged UI
 				// Do whatever needs to be done depending on the tag

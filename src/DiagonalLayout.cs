@@ -41,11 +41,11 @@ public class DiagonalLayout : MonoBehaviour {
 		for (int index = 0; index < m_childCount; index++) {
 			var child = gameObject.transform.GetChild(index).gameObject;
 
-			var chRctTransform = child.GetComponent<RectTransform>();
+			var childRectTransform = child.GetComponent<RectTransform>();
 
 			// Keeps each child's current size and only moves it.
-			chRctTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, m_spacing.x * index + offset.x, chRctTransform.rect.width);
-			chRctTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, m_spacing.y * index + offset.y, chRctTransform.rect.height);
+			childRectTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, m_spacing.x * index + offset.x, childRectTransform.rect.width);
+			childRectTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, m_spacing.y * index + offset.y, childRectTransform.rect.height);
 		}
 	}
 }

@@ -67,11 +67,11 @@ public class Portraits : MonoBehaviour
             foreach (string storedPortraitName in m_files.Keys)
             {
                 //an image can have multiple characters in it, @ is the delimiter
-                string[] characterNamesInPortratInArray = storedPortraitName.Split('@');
+                string[] characterNamesInPortraitArray = storedPortraitName.Split('@');
                 int whichCharacterMatched = 0;
-                for (int i = 0; i < characterNamesInPortratInArray.Length; i++)
+                for (int i = 0; i < characterNamesInPortraitArray.Length; i++)
                 {
-                    string imageCharacterName = characterNamesInPortratInArray[i];
+                    string imageCharacterName = characterNamesInPortraitArray[i];
                     if (imageCharacterName == speakingCharacterName)
                     {
                         m_imageNames.AddFromDialogue(storedPortraitName);

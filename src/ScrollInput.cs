@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-internal static class Extension
+internal static class MedianExtensions
 {
 	/// <summary>
 	/// Needs at least one element, because an empty array throws from ElementAt. For example,

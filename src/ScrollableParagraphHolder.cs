@@ -191,7 +191,6 @@ public class ScrollableParagraphHolder : ParagraphHolder
     internal static void DeleteCachedParagraphs()
     {
         string fileName = null;
-        BinaryFormatter bf = new BinaryFormatter();
         string allNums = PlayerPrefs.GetString(ExtendedStory._savedParaNumsPlayerPrefString);
         string[] nums = allNums.Split(';');
 

@@ -136,14 +136,14 @@ public class SoundManager : MonoBehaviour
         transform.position = new Vector2(Screen.width / 2, Screen.height / 2);
 
         // Toggle Related Sound Types (Mute)...
-        foreach (SoundType SoundType in System.Enum.GetValues(typeof(SoundType)))  // Iterate Enum...
+        foreach (SoundType soundType in System.Enum.GetValues(typeof(SoundType)))  // Iterate Enum...
         {
             // Each SoundType name is its own PlayerPrefs key, so renaming an enum member drops its
             // saved mute setting.
-            if (PlayerPrefs.HasKey(SoundType.ToString()))   // Get Enum toggle PlayerPref State...
+            if (PlayerPrefs.HasKey(soundType.ToString()))   // Get Enum toggle PlayerPref State...
             {
-                var enabled = System.Convert.ToBoolean(PlayerPrefs.GetInt(SoundType.ToString()));
-                ToggleSoundType(SoundType, enabled);
+                var enabled = System.Convert.ToBoolean(PlayerPrefs.GetInt(soundType.ToString()));
+                ToggleSoundType(soundType, enabled);
             }
         }
     }
@@ -275,7 +275,7 @@ public class SoundManager : MonoBehaviour
     }
     #endregion sfx
 
-    #region pitchCrossfade
+    #region volumeCrossfade
     private void Update()
     {
         // Divides out last frame's fade factor so the base volume, which others may change during
@@ -295,7 +295,7 @@ public class SoundManager : MonoBehaviour
             musicSource.volume *= currentFadeFraction;
         }
     }
-    #endregion pitchCrossfade
+    #endregion volumeCrossfade
 
     #region scene management
     private void OnEnable()
