@@ -33,24 +33,15 @@ public class ChoicesParagraphHolder : MonoBehaviour
     internal void FitParagraphs()
     {
         var count = _choiceList.Count;
-        // Centres the insets: 3 choices with inset 10 give offsets -10, 0 and 10, doubled to -20,
-        // 0 and 20.
-        float overallXOffset = (count - 1) * _perChoiceXInset;
         ChoicePanel choice;
-        float xOffset;
-        float writtenY = topMargin;
         float prevY = topMargin;
 
         for (int i = 0; i < count; i++)
         {
             choice = _choiceList[i];
-            xOffset = i * _perChoiceXInset - overallXOffset / 2;
-            xOffset *= 2;
 
             prevY += choice._rectTransform.rect.height;
             prevY += yOverlap;
-
-            writtenY = prevY;
         }
 
         // Height is never below minHeight. Abs guards against a negative yOverlap total.

@@ -112,7 +112,7 @@ public class ScrollInput : MonoBehaviour, IPointerDownHandler, IDragHandler, IBe
 
 		if (useInertia)
 		{
-			float[] tempArray = new float[6];
+			float[] tempArray = new float[_lastVelocityArray.Length];
 			// Shift everything along
 			for (int j = 1; j < _lastVelocityArray.Length; j++)
 			{

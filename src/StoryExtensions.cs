@@ -314,7 +314,7 @@ public static class StoryExtensions
                     break;
 
                 case "Character_On_Left":
-                    SetCharacterOnLeft((string)variableValue);
+                    SetCharacterOnLeft(variableValue);
 
                     break;
 
