@@ -54,8 +54,6 @@ public class Debug_AddUnlockButtons : MonoBehaviour
 
 		string currentText = string.Empty;
 
-		System.Random rand = new System.Random();
-
 		string choicesToSave = string.Empty;
 
 		int currentChoice = 0;

@@ -132,7 +132,7 @@ public class StoryHUD : MonoBehaviour
     {
         // _Level runs the opposite way to health: 0 is full and 1 is empty, for example 3 of 4
         // health gives 0.25; a max health of 0 gives a division by zero.
-        float targetPercentage = 1 - ((float)_currentHealth / (float)_currentMaxHealth);
+        float targetPercentage = 1 - ((float)_currentHealth / _currentMaxHealth);
 
         float targetSeconds
             = isLoading
@@ -150,7 +150,7 @@ public class StoryHUD : MonoBehaviour
     private void RefreshManaGraphicState(bool isLoading)
     {
         // Mana uses the fixed _maxMana from the inspector, for example 10 of 40 gives 0.75.
-        float targetPercentage = 1 - ((float)_currentMana / (float)_maxMana);
+        float targetPercentage = 1 - ((float)_currentMana / _maxMana);
 
         float targetSeconds
             = isLoading

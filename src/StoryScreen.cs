@@ -133,8 +133,6 @@ public class StoryScreen : MonoBehaviour
     {
         PlayerPrefs.SetString("InkScriptVersion", m_inkJSONAsset.name);
 
-        Queue<string> debugLastLines = new Queue<string>();
-
         m_newestCanvas = null;
         m_loading = true;
 
@@ -273,7 +271,6 @@ public class StoryScreen : MonoBehaviour
 
     private string UpdateStory(string newText = "")
     {
-        ParagraphPanel para = null;
         triggerReviewRequest = false;
         m_scrollInit = 0;
 
@@ -434,7 +431,7 @@ public class StoryScreen : MonoBehaviour
             {
                 if (!string.IsNullOrEmpty(newText) || miniImageSprite || soundClip)
                 {
-                    para = AddStoryText(newText, miniImageSprite, soundClip, displayingSoundClipWithControl, fullImageName, isChapterName);
+                    AddStoryText(newText, miniImageSprite, soundClip, displayingSoundClipWithControl, fullImageName, isChapterName);
                 }
             }
         }
