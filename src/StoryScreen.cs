@@ -521,9 +521,9 @@ public class StoryScreen : MonoBehaviour
                     if (tag.Contains("hint "))
                     {
                         tag = tag.Replace("hint ", string.Empty);
-                        string[] tempCombined = tag.Split(' ');
+                        string[] hintNumbers = tag.Split(' ');
                         int nextSelectionNumber = 0;
-                        foreach (var num in tempCombined)
+                        foreach (var num in hintNumbers)
                         {
                             try
                             {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job, through the player's scenes and the game's code.
+// One test for each thing the game does, through the player's scenes and the game's code.
 public class PlayerTests
 {
     [Fact]
